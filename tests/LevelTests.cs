@@ -121,6 +121,7 @@ public class LevelTests : Game
     public void HudBindsWhenGameManagerAppearsAndFollowsIt()
     {
         Load(1);
+        Frames(3);
         new GameObject("GameManager").AddComponent<GameManager>();
         Frames(1);
         GameManager.I.LoseLife(2);

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -74,14 +73,7 @@ public abstract class Game
 
     protected static GameObject Child(string name) => Player.GetComponentsInChildren<Transform>(true).First(t => t.name == name).gameObject;
 
-    protected static T Field<T>(object target, string name)
-    {
-        for (Type t = target.GetType(); ; t = t.BaseType)
-        {
-            FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (f != null) return (T)f.GetValue(target);
-        }
-    }
+    protected static T Field<T>(object target, string name) => (T)Scenes.FieldOf(target, name).GetValue(target);
 
     protected int Printed(string text) => Regex.Matches(output.ToString(), Regex.Escape(text)).Count;
 }

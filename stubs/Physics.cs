@@ -81,12 +81,15 @@ namespace UnityEngine
 
         internal static void Simulate(float dt)
         {
+            List<Collider2D> solids = Colliders(~0).Where(c => !c.isTrigger).ToList();
             foreach (Rigidbody2D rb in Object.FindObjectsByType<Rigidbody2D>(FindObjectsSortMode.None).Where(b => b.simulated))
             {
                 rb.linearVelocity += (gravity * rb.gravityScale + rb.force / rb.mass) * dt;
                 rb.force = Vector2.zero;
-                MoveAxis(rb, new Vector2(rb.linearVelocity.x * dt, 0f));
-                MoveAxis(rb, new Vector2(0f, rb.linearVelocity.y * dt));
+                List<Collider2D> own = solids.Where(c => c.body == rb).ToList();
+                List<Collider2D> others = solids.Except(own).ToList();
+                MoveAxis(rb, own, others, new Vector2(rb.linearVelocity.x * dt, 0f));
+                MoveAxis(rb, own, others, new Vector2(0f, rb.linearVelocity.y * dt));
             }
 
             // Enter messages go out once, when a pair starts to touch (solid) or overlap (trigger).
@@ -119,12 +122,11 @@ namespace UnityEngine
 
         // Moves along one axis, then pushes the body back out of any solid collider it entered
         // and stops it on that axis.
-        private static void MoveAxis(Rigidbody2D rb, Vector2 delta)
+        private static void MoveAxis(Rigidbody2D rb, List<Collider2D> own, List<Collider2D> others, Vector2 delta)
         {
             if (delta.x == 0f && delta.y == 0f) return;
             rb.transform.position += (Vector3)delta;
-            List<Collider2D> own = rb.GetComponentsInChildren<Collider2D>(false).Where(c => c.enabled && !c.isTrigger).ToList();
-            foreach (Collider2D other in Colliders(~0).Where(o => !o.isTrigger && o.body != rb))
+            foreach (Collider2D other in others)
             {
                 foreach (Collider2D c in own)
                 {

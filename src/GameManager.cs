@@ -18,11 +18,11 @@ public class GameManager : MonoBehaviour
     public int MaxLives => maxLives;
     public int Lives { get; private set; }
 
-    [Header("Crystals")]
+    [field: Header("Crystals")]
     public int Crystals { get; private set; }
     public int CrystalsGoal { get; private set; }
 
-    [Header("Portal")]
+    [field: Header("Portal")]
     public bool PortalOpen { get; private set; }
 
     public event Action<int> OnLivesChanged;

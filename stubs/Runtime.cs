@@ -72,7 +72,7 @@ namespace UnityEngine
         public static void DrawWireSphere(Vector3 center, float radius) => Engine.Print($"[gizmo] wire sphere at {center} radius {radius}");
     }
 
-    [AttributeUsage(AttributeTargets.Field | AttributeTargets.Property)]
+    [AttributeUsage(AttributeTargets.Field)]
     public sealed class HeaderAttribute : Attribute
     {
         public HeaderAttribute(string header) { }

@@ -153,14 +153,12 @@ public class CharacterController2D : MonoBehaviour
             // Without airControl, horizontal velocity in the air keeps whatever it had.
             if (IsGrounded || airControl)
             {
-                float speed = _rb.linearVelocity.y;
-                Vector2 targetVelocity = new Vector2(moveX, speed);
                 Vector3 currentVelocity = new Vector3(_rb.linearVelocity.x, _rb.linearVelocity.y, 0);
-                Vector3 targetVelocity3 = new Vector3(targetVelocity.x, targetVelocity.y, 0);
+                Vector3 targetVelocity = new Vector3(moveX, _rb.linearVelocity.y, 0);
 
                 Vector3 smoothed = Vector3.SmoothDamp(
                     currentVelocity,
-                    targetVelocity3,
+                    targetVelocity,
                     ref _velocityRef,
                     movementSmoothing
                 );

@@ -61,7 +61,7 @@ public class GameManager : MonoBehaviour
 
     private void OnSceneLoaded(Scene scene, LoadSceneMode mode)
     {
-        // Если зашли в уровень — запоминаем его (чтобы покупка рестора работала из Game Over)
+        // Если зашли в уровень — запоминаем его (чтобы Restart работал из Game Over)
         int idx = scene.buildIndex;
 
         // Only gameplay scenes are stored; menus and negative indexes are skipped so Game Over can
